@@ -3,6 +3,7 @@ using Lanrafen.MyContext;
 using Lanrafen.SSO.Business.Helper;
 using Lanrafen.SSO.Contract;
 using Lanrafen.SSO.Entity;
+using MyBasicLib;
 using MyBasicLib.Data.ORMLiteV2;
 using System;
 using System.Linq;

@@ -5,7 +5,6 @@ using Lanrafen.SSO.Business;
 using Lanrafen.SSO.Business.Helper;
 using Lanrafen.SSO.Entity;
 using MyBasicLib.Data.ORMLiteV2;
-using MyBasicLib.PageData;
 using System.Drawing.Imaging;
 using System.Net.Http;
 
