@@ -42,5 +42,16 @@ namespace Lanrafen.SSO.Business
             return "0";//更新密码成功
         }
 
+        /// <summary>
+        /// 生成修改密码的密钥，缓存并发送到邮箱
+        /// </summary>
+        public void Post(UpdatePasswordData data)
+        {
+            string key = string.Format("{0}@{1}@{2}", data.AppId, "PWC", data.Email);
+            string secret = Guid.NewGuid().ToString("N");
+            CacheHelper.GetInstance().Set<UpdatePasswordCacheDate>(key, new UpdatePasswordCacheDate { Key = secret, Time = DateTime.Now });
+            EmailHelper.SendEmail(data.Email, "修改密码", string.Format("您的修改密码密钥：{0}，15分钟内有效。", secret));
+        }
+
     }
 }

@@ -27,6 +27,7 @@ namespace Lanrafen.SSO.Contract
     {
         UpdatePasswordData Get(Guid id);
         string Put(Guid id, UpdatePasswordData data);
+        void Post(UpdatePasswordData data);
     }
 
     /// <summary>
