@@ -89,6 +89,10 @@ namespace Lanrafen.SSO.Business.Helper
         /// 租户终端用户账号
         /// </summary>
         public static string TenantUserName = ConfigurationManager.AppSettings["TenantUserName"];
+        /// <summary>
+        /// 微信接口地址
+        /// </summary>
+        public static string WechatApiUrl = ConfigurationManager.AppSettings["WechatApiUrl"];
         #endregion
 
     }
