@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Transactions;
 
 namespace MyBasicLib.Data.ORMLiteV2
 {
@@ -48,21 +49,64 @@ namespace MyBasicLib.Data.ORMLiteV2
         }
 
         /// <summary>
-        /// 在一个事务中提交所有增改
+        /// 在一个事务中提交所有增改；有外围事务（TransactionScope）时，随它提交或回滚
         /// </summary>
         public void SubmitChanges()
         {
+            var transaction = connection.BeginTransaction();
             try
             {
-                using (var transaction = connection.BeginTransaction())
+                changes.ForEach(change => change(connection));
+                if (Transaction.Current == null)
                 {
-                    changes.ForEach(change => change(connection));
                     transaction.Commit();
+                }
+                else
+                {
+                    Transaction.Current.EnlistVolatile(new AmbientEnlistment(transaction), EnlistmentOptions.None);
+                    transaction = null;
                 }
             }
             finally
             {
                 changes.Clear();
+                transaction?.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// 外围事务结束时提交或回滚本库的事务
+        /// </summary>
+        private class AmbientEnlistment : IEnlistmentNotification
+        {
+            private readonly DataConnectionTransaction transaction;
+
+            public AmbientEnlistment(DataConnectionTransaction transaction)
+            {
+                this.transaction = transaction;
+            }
+
+            public void Prepare(PreparingEnlistment preparingEnlistment)
+            {
+                preparingEnlistment.Prepared();
+            }
+
+            public void Commit(Enlistment enlistment)
+            {
+                transaction.Commit();
+                transaction.Dispose();
+                enlistment.Done();
+            }
+
+            public void Rollback(Enlistment enlistment)
+            {
+                transaction.Dispose();
+                enlistment.Done();
+            }
+
+            public void InDoubt(Enlistment enlistment)
+            {
+                Rollback(enlistment);
             }
         }
     }

@@ -54,6 +54,24 @@ namespace Lanrafen.SSO.Business.Tests
         }
 
         [Fact]
+        public void Post_WhenTenantDatabaseCannotBeWritten_SavesNoUser()
+        {
+            var data = new Lanrafen.SSO.Contract.DataContracts.RegisterData { UserName = "half-" + Guid.NewGuid(), FirstPassword = "secret" };
+            string oep = ConstantsHelper.OEPConnectionString;
+            ConstantsHelper.OEPConnectionString = oep + ";Mode=ReadOnly";
+            try
+            {
+                Assert.False(new RegisterService().Post(data));
+            }
+            finally
+            {
+                ConstantsHelper.OEPConnectionString = oep;
+            }
+
+            Assert.Empty(new DataContext().GetTable<User>().Where(u => u.UserName == data.UserName));
+        }
+
+        [Fact]
         public void CypherHelper_DecryptsWhatItEncrypts()
         {
             string encrypted = CypherHelper.Encrypt("密码Pa55");

@@ -78,6 +78,26 @@ namespace Lanrafen.SSO.Business.Tests
         }
 
         [Fact]
+        public void AutoLogin_WhenTenantDatabaseCannotBeWritten_SavesNothing_SoNextLoginRegistersWholeUser()
+        {
+            var data = Account("tenant.qq");
+            string oep = ConstantsHelper.OEPConnectionString;
+            ConstantsHelper.OEPConnectionString = oep + ";Mode=ReadOnly";
+            try
+            {
+                Assert.Equal(LoginResult.AutoLoginFailed, new ThirdAccountService().AutoLogin(data).LoginResult);
+            }
+            finally
+            {
+                ConstantsHelper.OEPConnectionString = oep;
+            }
+
+            Assert.Empty(new DataContext().GetTable<ThirdAccount>().Where(t => t.ThirdAccountName == data.ThirdAccountUniqueIdentifier));
+            Guid userId = new ThirdAccountService().AutoLogin(data).UserId;
+            Assert.Single(new DataContext(oep).GetTable<User_Tenant>().Where(t => t.UserId == userId));
+        }
+
+        [Fact]
         public void Bind_QQAndWechat_ThenAutoLoginSignsInBoundUser()
         {
             var register = new RegisterData { UserName = "bind-" + Guid.NewGuid(), FirstPassword = "secret" };

@@ -6,6 +6,7 @@ using MyBasicLib;
 using MyBasicLib.Data.ORMLiteV2;
 using MyBasicLib.Utilities.Log;
 using System;
+using System.Transactions;
 
 namespace Lanrafen.SSO.Business
 {
@@ -200,8 +201,13 @@ namespace Lanrafen.SSO.Business
                 {
                     dctenant.Insert<Tenant_Teacher>(tenant_Teacher);
                 }
-                dcapp.SubmitChanges();
-                dctenant.SubmitChanges();
+                //两个库在一个事务中提交，一个失败则都回滚
+                using (var scope = new TransactionScope())
+                {
+                    dcapp.SubmitChanges();
+                    dctenant.SubmitChanges();
+                    scope.Complete();
+                }
             }
             catch (Exception e)
             {
