@@ -66,7 +66,7 @@ namespace Lanrafen.SSO.Business.Tests
             var server = new SmtpServer.SmtpServer(options, provider).StartAsync(stop.Token);
             ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, errors) => true;
             ConstantsHelper.SendEmailHost = "127.0.0.1";
-            ConstantsHelper.SendEmailPost = port;
+            ConstantsHelper.SendEmailPort = port;
             var data = NewUser();
             var service = new UpdatePasswordService();
 

@@ -125,10 +125,10 @@ namespace Lanrafen.SSO.Business
                 Validate = false
             };
 
-            ThirdAccount currentThirdAcount = null;
+            ThirdAccount currentThirdAccount = null;
             if (thirdAccount == null)
             {
-                currentThirdAcount = new ThirdAccount()
+                currentThirdAccount = new ThirdAccount()
                 {
                     ThirdAccountId = NativeMethods.UuidCreateSequential(),
                     UserId = user.UserId,
@@ -245,7 +245,7 @@ namespace Lanrafen.SSO.Business
 
                 if (thirdAccount == null)
                 {
-                    dcapp.Insert<ThirdAccount>(currentThirdAcount);
+                    dcapp.Insert<ThirdAccount>(currentThirdAccount);
                 }
                 else
                 {

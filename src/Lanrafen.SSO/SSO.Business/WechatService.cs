@@ -7,9 +7,9 @@ namespace Lanrafen.SSO.Business
 {
     public class WechatService : IWechatService
     {
-        public async Task<string> CheckAceessToken(string accessToken1, string openid1)
+        public async Task<string> CheckAceessToken(string accessToken, string openid)
         {
-            string url = string.Format("{0}/sns/auth?access_token={1}&openid={2}", ConstantsHelper.WechatApiUrl, accessToken1, openid1);
+            string url = string.Format("{0}/sns/auth?access_token={1}&openid={2}", ConstantsHelper.WechatApiUrl, accessToken, openid);
             string result = await this.SendRequest(url);
             return result;
         }
@@ -28,9 +28,9 @@ namespace Lanrafen.SSO.Business
             return result;
         }
 
-        public async Task<string> GetUserInfo(string accessToken2, string openid2)
+        public async Task<string> GetUserInfo(string accessToken, string openid)
         {
-            string url = string.Format("{0}/sns/userinfo?access_token={1}&openid={2}", ConstantsHelper.WechatApiUrl, accessToken2, openid2);
+            string url = string.Format("{0}/sns/userinfo?access_token={1}&openid={2}", ConstantsHelper.WechatApiUrl, accessToken, openid);
             string result = await this.SendRequest(url);
             return result;
         }

@@ -72,7 +72,7 @@ namespace Lanrafen.SSO.Business.Helper
         /// <summary>
         /// 发送邮件服务器port
         /// </summary>
-        public static int SendEmailPost = MyExtension.ObjectToInt(ConfigurationManager.AppSettings["SendEmailPost"]);
+        public static int SendEmailPort = MyExtension.ObjectToInt(ConfigurationManager.AppSettings["SendEmailPost"]);
         /// <summary>
         /// 第三方登陆账户类型新浪微博
         /// </summary>

@@ -35,7 +35,7 @@ namespace Lanrafen.SSO.Business.Helper
             mailMessage.BodyEncoding = Encoding.GetEncoding("utf-8");
             mailMessage.IsBodyHtml = true;//设置为HTML格式
             mailMessage.Priority = MailPriority.High;//优先级
-            SmtpClient smtpClient = new SmtpClient(ConstantsHelper.SendEmailHost, ConstantsHelper.SendEmailPost);//指定发送邮件的服务器地址或IP
+            SmtpClient smtpClient = new SmtpClient(ConstantsHelper.SendEmailHost, ConstantsHelper.SendEmailPort);//指定发送邮件的服务器地址或IP
             smtpClient.Credentials = new System.Net.NetworkCredential(ConstantsHelper.SendEmail.Split('@')[0],ConstantsHelper.SendEmailPassword);//指定登录服务器(发送人登录到邮件服务器的验证名，密码)
             smtpClient.EnableSsl = true;
             try

@@ -81,7 +81,7 @@ namespace Lanrafen.SSO.Contract.DataContracts
     {
         Task<string> GetAccessToken(string appid, string secret, string code);
         Task<string> GetRefreshToken(string appid, string refresh_token);
-        Task<string> CheckAceessToken(string accessToken1, string openid1);
-        Task<string> GetUserInfo(string accessToken2, string openid2);
+        Task<string> CheckAceessToken(string accessToken, string openid);
+        Task<string> GetUserInfo(string accessToken, string openid);
     }
 }
