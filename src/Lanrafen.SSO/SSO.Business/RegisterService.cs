@@ -121,7 +121,7 @@ namespace Lanrafen.SSO.Business
                 //这里表示有可能 是不同的租户
                 tenant_Student = new Tenant_Student()
                 {
-                    TenantId = student.TenantId.ObjectToGuid(),
+                    TenantId = student.TenantId,
                     StudentId = student.StudentId
                 };
             }
@@ -151,7 +151,7 @@ namespace Lanrafen.SSO.Business
 
                 tenant_Teacher = new Tenant_Teacher()
                 {
-                    TenantId = teacher.TenantId.ObjectToGuid(),
+                    TenantId = teacher.TenantId,
                     TeacherId = teacher.TeacherId
                 };
             }

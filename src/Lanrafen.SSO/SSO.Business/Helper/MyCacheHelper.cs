@@ -78,7 +78,7 @@ namespace Lanrafen.SSO.Business.Helper
                 {
                     privileges = ReadPrivileges(dc, appId, r.RoleId);
                     r.Privileges = privileges;
-                    allPrivileges.AddRange(privileges.AsEnumerable());
+                    allPrivileges.AddRange(privileges);
                 });
             }
 
@@ -87,8 +87,6 @@ namespace Lanrafen.SSO.Business.Helper
 
             string key = string.Format("{0}^_^{1}", appId.ToString(), user.UserId.ToString());
             CacheHelper.GetInstance().Set<CurrentContextData>(key, cachedata);
-
-            CurrentContextData cache = CacheHelper.GetInstance().Get<CurrentContextData>(key);
         }
 
         #region 读租户
